@@ -81,11 +81,11 @@ namespace GallaVia
         public ByteArray Append(decimal m) =>
             Append(ByteConverter.GetBytes(m));
         /// <summary>
-        /// Always writes a one-byte length prefix holding the char count modulo 256, then the
-        /// string bytes. A null s throws NullReferenceException.
+        /// Always writes a one-byte length prefix holding the UTF-8 byte count modulo 256, then
+        /// the string bytes. A null s throws ArgumentNullException.
         /// </summary>
         public ByteArray Append(string s) =>
-            Append(new byte[] { (byte)s.Length }).Append(ByteConverter.GetBytes(s));
+            Append(new byte[] { (byte)ByteConverter.GetBytes(s).Length }).Append(ByteConverter.GetBytes(s));
         public ByteArray Append(IByteConvertable ibc) =>
             Append(ibc.GetBytes());
         public ByteArray Append(params byte[] bytes)

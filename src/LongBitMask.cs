@@ -39,9 +39,9 @@ public struct LongBitMask : IEquatable<LongBitMask>, IEnumerable<int>
         return bitMask;
     }
 
-    public static BitMask FromIDs(IEnumerable<int> ids)
+    public static LongBitMask FromIDs(IEnumerable<int> ids)
     {
-        var bitMask = new BitMask();
+        var bitMask = new LongBitMask();
 
         foreach (var id in ids)
             bitMask.AddID(id);

@@ -16,8 +16,7 @@ namespace GallaVia
 
 		public bool HasNextValue () => HasNextValue(BaseString, Index);
 		public static bool HasNextValue (string line, int index) {
-			// The scan starts after index, so the character at index itself is never checked.
-			while (++index < line.Length) {
+			for (; index < line.Length; index++) {
 				if (Char.IsLetterOrDigit(line[index]))
 					return true;
 			}
@@ -69,8 +68,6 @@ namespace GallaVia
 			int currentIndex = 0;
 			var result = new List<string>();
 
-			// HasNextValue skips the character at the current index, so a value starting exactly
-			// there can be missed.
 			while (HasNextValue(line, currentIndex))
 				result.Add(ReadNextValue(line, ref currentIndex));
 

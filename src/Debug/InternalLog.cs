@@ -5,9 +5,10 @@ namespace GallaVia.Debug
 		protected InternalLog() { }
 
 		/// <summary>
-		/// Left null until a subclass assigns it, in which case WriteLine does nothing.
+		/// A <see cref="ConsoleLog"/> unless a subclass assigns itself or another log in its place;
+		/// set to null, WriteLine does nothing.
 		/// </summary>
-		public static InternalLog Instance { get; protected set; }
+		public static InternalLog Instance { get; protected set; } = new ConsoleLog();
 
 		public static void WriteLine(string line)
 		{

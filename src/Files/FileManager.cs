@@ -31,7 +31,6 @@ namespace GallaVia.Files {
     /// E) You could call <see cref="Read(byte[], int, int)"/> to read the next x bytes into a buffer at a specified position<para/>
     /// <para/>
     /// - <b>Read Buffer</b>:<para/>
-    /// DOES NOT WORK YET<para/>
     /// To keep IO at a minimum, the <see cref="FileManager"/> utilises a read buffer that fetches the next <see cref="ReadBufferCapacity"/> 
     /// Bytes whenever <see cref="ReadBufferThreshold"/> is reached.<para/>
     /// <b>Manipulation of Position via the Read-Method Used:</b><para/>
@@ -110,10 +109,10 @@ namespace GallaVia.Files {
         /// </summary>
         protected long pos;
         /// <summary>
-        /// Only the constructor that takes a read buffer capacity creates this list; with the plain
-        /// constructor it stays null.
+        /// Holds the bytes from Position on. The plain constructor leaves its capacity at 0, which
+        /// turns the read buffer off until ReadBufferCapacity is set.
         /// </summary>
-        protected volatile List<byte> readBuffer;
+        protected volatile List<byte> readBuffer = new List<byte>();
         /// <summary>
         /// Every Write overload and Flush lock this list, so a timer flush on a pool thread and a
         /// Write on the caller's thread take turns.
@@ -121,10 +120,10 @@ namespace GallaVia.Files {
         protected volatile List<byte> writeBuffer = new List<byte>();
         #endregion
         #region Constructor
-        /// <summary>Create a new <see cref="FileManager"/> SessionManager to easily manage file access, write buffering, read buffering (wip), timed IO and more</summary>
+        /// <summary>Create a new <see cref="FileManager"/> SessionManager to easily manage file access, write buffering, read buffering, timed IO and more</summary>
         /// <param name="filepath">The absolute path of the file</param>
         public FileManager(string filepath) => Filepath = filepath;
-        /// <summary>Create a new <see cref="FileManager"/> SessionManager with read buffer, to easily manage file access, write buffering, read buffering (wip), timed IO and more</summary>
+        /// <summary>Create a new <see cref="FileManager"/> SessionManager with read buffer, to easily manage file access, write buffering, read buffering, timed IO and more</summary>
         /// <param name="filepath">The absolute path of the file</param>
         public FileManager(string filepath, int readBufferCapacity, float readBufferThreshold = 0.5f) {
             // The path is stored as given; nothing checks that the file exists until the first
@@ -179,8 +178,8 @@ namespace GallaVia.Files {
                 // ReadBufferThreshold. Example: capacity 100, threshold 0.5 and 40 bytes buffered
                 // gives 0.4 < 0.5, so a refill is attempted for the missing 60 bytes. Once
                 // EndOfFileReached is set, no further reads are attempted until Position is
-                // assigned.
-                if (!EndOfFileReached && (readBuffer.Count == 0 || (readBuffer.Count / (float)readBuffer.Capacity) < ReadBufferThreshold)) {
+                // assigned. A capacity of 0 never refills.
+                if (readBuffer.Capacity > 0 && !EndOfFileReached && (readBuffer.Count == 0 || (readBuffer.Count / (float)readBuffer.Capacity) < ReadBufferThreshold)) {
                     // The request size is the free room in the buffer, so the buffer never grows
                     // past its capacity.
                     int c = readBuffer.Capacity - readBuffer.Count;
@@ -190,15 +189,13 @@ namespace GallaVia.Files {
                     // while another handle holds the file with FileShare.None.
                     using (var fs = GetReadStream()) {
                         // The position is set on every fresh stream because a new stream starts at
-                        // offset 0.
-                        fs.Position = Position;
+                        // offset 0; the refill goes on after the bytes already buffered.
+                        fs.Position = Position + readBuffer.Count;
                         int bytesRead = fs.Read(readData, 0, c);
 
-                        // A short read means the file ended inside the requested range. With a
-                        // capacity of 0, c is 0 and no read can come up short, so the end is never
-                        // flagged this way.
-                        if (bytesRead < c)
-                            EndOfFileReached = true;
+                        // A short read only means the file ended inside the requested range;
+                        // EndOfFileReached is left to the read that comes up short itself.
+                        readBuffer.AddRange(readData.Take(bytesRead));
                     }
                 }
             }
@@ -215,15 +212,14 @@ namespace GallaVia.Files {
                     int c = readBuffer.Capacity - readBuffer.Count;
                     byte[] readData = new byte[c];
 
-                    // The caller's stream may already be past Position, so it is moved back to
-                    // Position before the read.
-                    fs.Position = Position;
+                    // The caller's stream may be anywhere, so it is moved to the end of what is
+                    // buffered before the read.
+                    fs.Position = Position + readBuffer.Count;
                     int bytesRead = fs.Read(readData, 0, c);
 
-                    // The same end rule as the other overload applies: fewer bytes than the free
-                    // room means the file ended.
-                    if (bytesRead < c)
-                        EndOfFileReached = true;
+                    // The same end rule as the other overload applies: only the bytes read are
+                    // buffered.
+                    readBuffer.AddRange(readData.Take(bytesRead));
                 }
             }
         }
@@ -329,7 +325,7 @@ namespace GallaVia.Files {
         public virtual FileStream GetWriteStream(FileMode fileMode = FileMode.OpenOrCreate, FileAccess fileAccess = FileAccess.ReadWrite, FileShare fileShare = FileShare.None) {
             // Creating the parent folder first lets a write to a new path in a missing folder
             // succeed; it does nothing if the folder already exists.
-            Directory.CreateDirectory(Path.GetDirectoryName(Filepath));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(Filepath)));
             // The defaults are OpenOrCreate, ReadWrite and FileShare.None. ReadWrite is what lets
             // Flush read the bytes back for verification, and FileShare.None blocks other handles,
             // including this class's own read streams, while the write is in progress.
@@ -353,31 +349,31 @@ namespace GallaVia.Files {
         /// <exception cref="IOException">I/O Error.</exception>
         /// <exception cref="ArgumentOutOfRangeException">The specified Position lies beyond the file length.</exception>
         public virtual string ReadLine() {
-            // The characters gathered from the buffer and from the stream go into one builder, so
-            // a line can span both sources.
-            StringBuilder sb = new StringBuilder();
+            // The bytes gathered from the buffer and from the stream go into one list, so a line
+            // can span both sources; the whole line is decoded as UTF-8 at the end.
+            List<byte> line = new List<byte>();
 
             // This flag tells the stream pass below to run only when the buffer pass did not end
             // the line.
             bool foundByBuffer = false;
             int byteBuffer;
-            string strBuffer;
             lock (readBuffer) {
                 if (readBuffer != null) {
                     while (readBuffer.Count > 0) {
                         //Get next bite of data
-                        strBuffer = readBuffer[0].ToString();
+                        byteBuffer = readBuffer[0];
+                        readBuffer.RemoveAt(0);
+                        // Each consumed byte advances the position by one, whichever source it
+                        // came from, the line end included.
+                        pos++;
 
-                        //If next bit is the NewLine piece of text, clear up read buffer and apply common cleanup, as the end is already reached
-                        if (strBuffer == Environment.NewLine) {
+                        //If next bit ends the NewLine piece of text, refill the read buffer, as the end is already reached
+                        if (byteBuffer == '\n') {
                             foundByBuffer = true;
                             CheckReadBuffer();
                             break;
                         }
-                        sb.Append(strBuffer);
-                        // Each consumed byte advances the position by one, whichever source it
-                        // came from.
-                        pos++;
+                        line.Add((byte)byteBuffer);
                     }
                 }
             }
@@ -386,16 +382,15 @@ namespace GallaVia.Files {
             // when no read buffer exists.
             if (!foundByBuffer) {
                 using (var reader = GetReadStream()) {
+                    reader.Position = pos;
                     while ((byteBuffer = reader.ReadByte()) >= 0) {
-                        //Get next bite of data
-                        strBuffer = byteBuffer.ToString();
+                        pos++;
 
                         //Check byte by byte, as we don't know the end position in the filestream
-                        if (strBuffer == Environment.NewLine) {
+                        if (byteBuffer == '\n') {
                             break;
                         }
-                        sb.Append(strBuffer);
-                        pos++;
+                        line.Add((byte)byteBuffer);
                     }
                     // The end flag is set only when ReadByte returned -1, meaning the stream ran
                     // out before a line end.
@@ -406,8 +401,8 @@ namespace GallaVia.Files {
                 }
             }
             // At the end of the file this returns the characters gathered so far; with nothing
-            // left to read it returns an empty string.
-            return sb.ToString();
+            // left to read it returns an empty string. The '\r' of a "\r\n" line end is dropped.
+            return ByteConverter.GetString(line.ToArray()).TrimEnd('\r');
         }
         /// <summary>Read Bytes as text from the current position (bytewise, can cause trouble with unicode).<para/>
         /// Updates <see cref="Position"/>, <see cref="EndOfFileReached"/> and returns bytes as string</summary>
@@ -436,6 +431,7 @@ namespace GallaVia.Files {
                     // is actually buffered.
                     int available = Math.Min(length, readBuffer.Count);
                     bytes.AddRange(readBuffer.GetRange(0, available));
+                    readBuffer.RemoveRange(0, available);
                     bytesRead += available;
                     // The position moves past the bytes taken from the buffer before the stream
                     // supplies the rest.
@@ -449,6 +445,7 @@ namespace GallaVia.Files {
                 CheckReadBuffer();
             else {
                 using (var reader = GetReadStream()) {
+                    reader.Position = pos;
                     // The scratch array covers only the part the buffer could not supply.
                     var buffer = new byte[length - bytesRead];
                     int newBytes = reader.Read(buffer, 0, buffer.Length);
@@ -484,7 +481,7 @@ namespace GallaVia.Files {
         public virtual byte ReadByte() {
             int ret;
             lock (readBuffer) {
-                if (readBuffer != null) {
+                if (readBuffer.Count > 0) {
                     // This branch reads from the buffer and takes the first buffered byte.
                     ret = readBuffer[0];
                     readBuffer.RemoveAt(0);
@@ -492,16 +489,17 @@ namespace GallaVia.Files {
                     CheckReadBuffer();
                 }
                 else {
-                    // This branch runs when no read buffer exists and opens a fresh stream for a
-                    // single byte.
+                    // This branch runs when the read buffer is empty or off and opens a fresh
+                    // stream for a single byte.
                     using (var reader = GetReadStream()) {
                         // The position is set on the new stream, which otherwise starts at offset
                         // 0.
                         reader.Position = Position;
                         ret = reader.ReadByte();
-                        // The position advances by one even when the read returns -1 at the end of
-                        // the file.
-                        pos++;
+                        // The position advances only when a byte was read, not at the end of the
+                        // file.
+                        if (ret >= 0) pos++;
+                        CheckReadBuffer(reader);
                     }
                 }
             }
@@ -555,6 +553,7 @@ namespace GallaVia.Files {
                     // actually holds.
                     int available = Math.Min(bytes, readBuffer.Count);
                     data.AddRange(readBuffer.GetRange(0, available));
+                    readBuffer.RemoveRange(0, available);
                     bytesRead += available;
                     pos += available;
                 }
@@ -566,6 +565,7 @@ namespace GallaVia.Files {
                 CheckReadBuffer();
             else {
                 using (var reader = GetReadStream()) {
+                    reader.Position = pos;
                     // The scratch array covers only the bytes still missing after the buffer pass.
                     byte[] buffer = new byte[bytes - bytesRead];
                     int newBytes = reader.Read(buffer, 0, buffer.Length);
@@ -842,7 +842,7 @@ namespace GallaVia.Files {
         public static FileManager Create(string filePath) {
             // The parent folder is created first so that File.Create does not fail on a missing
             // directory.
-            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
             // File.Create truncates an existing file to zero length and returns an open stream.
             // Closing it releases the handle, so the manager can open the file later with
             // FileShare.None.

@@ -69,7 +69,7 @@ namespace GallaVia.Net
             else throw new ArgumentException("CCM could not resolve hostname " + hostname);
         }
 
-        public void RetryConnectingToServer() => SendWithRetry(new ByteList(), RESERVED_SECTION, 3);
+        public void RetryConnectingToServer() => SendWithRetry(hostIP, new ByteList().Append(netSecurity.GetPublicKeyCopy()), RESERVED_SECTION, 3);
 
         public bool HasMessages(byte section) => messages.TryGetValue(section, out var queue) && queue.Count > 0;
         public bool TryGetNextMessage(byte section, out ByteArray byteArray) => (byteArray = GetNextMessage(section)) != null;

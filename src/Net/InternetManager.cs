@@ -28,8 +28,9 @@ namespace GallaVia.Net
 
         public void Close()
         {
-            udpClient?.Close();
+            var client = udpClient;
             udpClient = null;
+            client?.Close();
             receivedMessages = null;
             OnMessageReceived = null;
         }
@@ -48,14 +49,22 @@ namespace GallaVia.Net
         }
 
         public static string GetHostName() => Dns.GetHostName();
+        /// <summary>
+        /// The addresses that Broadcast sends to.
+        /// </summary>
+        public static List<IPAddress> BroadcastAddresses = new List<IPAddress>
+        {
+            IPAddress.Broadcast,
+            IPAddress.Parse("172.17.31.255"),
+            IPAddress.Parse("172.17.255.255"),
+            IPAddress.Parse("172.255.255.255"),
+            IPAddress.Parse("25.255.255.255"),
+            IPAddress.Parse("5.255.255.255")
+        };
         public void Broadcast(int port, byte[] data)
         {
-            SendMessage(IPAddress.Broadcast, port, data);
-            SendMessage(IPAddress.Parse("172.17.31.255"), port, data);
-            SendMessage(IPAddress.Parse("172.17.255.255"), port, data);
-            SendMessage(IPAddress.Parse("172.255.255.255"), port, data);
-            SendMessage(IPAddress.Parse("25.255.255.255"), port, data);
-            SendMessage(IPAddress.Parse("5.255.255.255"), port, data);
+            foreach (var ip in BroadcastAddresses)
+                SendMessage(ip, port, data);
         }
         public static IPAddress[] ResolveHostname(string hostname) => Dns.GetHostEntry(hostname).AddressList;
         public bool SendMessage(string ip, int port, byte[] data) => SendMessage(IPAddress.Parse(ip), port, data);

@@ -52,7 +52,7 @@ namespace GallaVia.Net
             agreement.Init(keyPair.Private);
             sharedSecret = agreement.CalculateAgreement(otherPublicKeyParams);
             sharedSecretBytes = sharedSecret.ToByteArray();
-            if (sharedSecretBytes.Length > curve.N.BitLength / 8)
+            if (sharedSecretBytes.Length != curve.N.BitLength / 8)
                 Array.Resize(ref sharedSecretBytes, curve.N.BitLength / 8);
 
             aesbc = new AESBC();

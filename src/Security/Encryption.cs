@@ -19,7 +19,7 @@ namespace GallaVia.Security {
         /// </summary>
         private const int DerivationIterations = 1000;
 
-        public static string Encrypt(string plainText, string passPhrase) => ByteConverter.GetString(Encrypt(ByteConverter.GetBytes(plainText), ByteConverter.GetBytes(passPhrase)));
+        public static string Encrypt(string plainText, string passPhrase) => Convert.ToBase64String(Encrypt(ByteConverter.GetBytes(plainText), ByteConverter.GetBytes(passPhrase)));
         public static byte[] Encrypt(byte[] data, byte[] password) {
             var saltStringBytes = GenerateRandomEntropy();
             var ivStringBytes = GenerateRandomEntropy();
@@ -52,7 +52,7 @@ namespace GallaVia.Security {
                 }
             }
         }
-        public static string Decrypt(string cipherText, string passPhrase) => ByteConverter.GetString(Decrypt(ByteConverter.GetBytes(cipherText), ByteConverter.GetBytes(passPhrase)));
+        public static string Decrypt(string cipherText, string passPhrase) => ByteConverter.GetString(Decrypt(Convert.FromBase64String(cipherText), ByteConverter.GetBytes(passPhrase)));
         public static byte[] Decrypt(byte[] data, byte[] password) {
             var cipherTextBytesWithSaltAndIv = data;
             // The split offsets are 0, 32 and 64, mirroring the concatenation order in Encrypt.
