@@ -11,7 +11,8 @@ namespace GallaVia
             value.CompareTo(min) >= 0 && value.CompareTo(max) <= 0;
 
         /// <summary>
-        /// min is checked first, so when min lies above max the result is min.
+        /// min is checked first, so when min lies above max a value below min gives min and any
+        /// other value gives max.
         /// </summary>
         public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T> =>
             value.CompareTo(min) < 0 ? min : value.CompareTo(max) > 0 ? max : value;
