@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace GallaVia
 {
@@ -85,7 +86,7 @@ namespace GallaVia
         /// the string bytes. A null s throws ArgumentNullException.
         /// </summary>
         public ByteArray Append(string s) =>
-            Append(new byte[] { (byte)ByteConverter.GetBytes(s).Length }).Append(ByteConverter.GetBytes(s));
+            Append(new byte[] { (byte)Encoding.UTF8.GetByteCount(s) }).Append(ByteConverter.GetBytes(s));
         public ByteArray Append(IByteConvertable ibc) =>
             Append(ibc.GetBytes());
         public ByteArray Append(params byte[] bytes)

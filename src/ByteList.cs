@@ -72,7 +72,7 @@ namespace GallaVia
         /// false. ByteArray.GetString reads this one-byte prefix back.
         /// </summary>
         public ByteList Append(string s, bool appendLength = true) =>
-            string.IsNullOrEmpty(s) ? (appendLength ? Append((byte)0) : this) : (appendLength ? Append((byte)ByteConverter.GetBytes(s).Length) : this).Append(ByteConverter.GetBytes(s));
+            string.IsNullOrEmpty(s) ? (appendLength ? Append((byte)0) : this) : (appendLength ? Append((byte)Encoding.UTF8.GetByteCount(s)) : this).Append(ByteConverter.GetBytes(s));
 
         /// <summary>
         /// The appendable writes itself through its AppendBytes method, which receives this list.
