@@ -73,7 +73,7 @@ namespace GallaVia
 
         public static Bounds operator ~(Bounds b)
         {
-            return new Bounds(~b.min, ~b.max);
+            return new Bounds(~b.max, ~b.min);
         }
 
         /// <summary>

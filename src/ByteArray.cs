@@ -82,11 +82,12 @@ namespace GallaVia
         public ByteArray Append(decimal m) =>
             Append(ByteConverter.GetBytes(m));
         /// <summary>
-        /// Always writes a one-byte length prefix holding the UTF-8 byte count modulo 256, then
-        /// the string bytes. A null s throws ArgumentNullException.
+        /// Always writes a one-byte length prefix holding the UTF-8 byte count, then the string
+        /// bytes. A null s throws ArgumentNullException, and one of over 255 bytes
+        /// OverflowException.
         /// </summary>
         public ByteArray Append(string s) =>
-            Append(new byte[] { (byte)Encoding.UTF8.GetByteCount(s) }).Append(ByteConverter.GetBytes(s));
+            Append(new byte[] { checked((byte)Encoding.UTF8.GetByteCount(s)) }).Append(ByteConverter.GetBytes(s));
         public ByteArray Append(IByteConvertable ibc) =>
             Append(ibc.GetBytes());
         public ByteArray Append(params byte[] bytes)

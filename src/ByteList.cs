@@ -66,13 +66,13 @@ namespace GallaVia
         public ByteList Append(decimal m) =>
             Append(ByteConverter.GetBytes(m));
         /// <summary>
-        /// The length prefix is one byte holding the UTF-8 byte count modulo 256, so 300 ASCII
-        /// chars write 44.
+        /// The length prefix is one byte holding the UTF-8 byte count, so a string of over 255
+        /// bytes throws OverflowException.
         /// Null and empty strings both write a single 0 byte, or nothing when appendLength is
         /// false. ByteArray.GetString reads this one-byte prefix back.
         /// </summary>
         public ByteList Append(string s, bool appendLength = true) =>
-            string.IsNullOrEmpty(s) ? (appendLength ? Append((byte)0) : this) : (appendLength ? Append((byte)Encoding.UTF8.GetByteCount(s)) : this).Append(ByteConverter.GetBytes(s));
+            string.IsNullOrEmpty(s) ? (appendLength ? Append((byte)0) : this) : (appendLength ? Append(checked((byte)Encoding.UTF8.GetByteCount(s))) : this).Append(ByteConverter.GetBytes(s));
 
         /// <summary>
         /// The appendable writes itself through its AppendBytes method, which receives this list.

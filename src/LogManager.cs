@@ -26,6 +26,7 @@ namespace GallaVia {
 		{
 			// Counters restart on every Initialize, so they count only since the most recent call.
 			Errors = Warnings = 0;
+			fm?.Dispose();
 			fm = FileManager.Create(filePath);
 			fm.AutoFlush = autoFlush;
 			// A zero interval means only AutoFlush or an explicit Flush decides when data reaches
@@ -40,6 +41,7 @@ namespace GallaVia {
 		public static void Initialize(string filePath, TimeSpan flushInterval)
 		{
 			Errors = Warnings = 0;
+			fm?.Dispose();
 			fm = FileManager.Create(filePath);
 			// AutoFlush is off here, so flushing relies on the interval or on an explicit Flush.
 			fm.AutoFlush = false;

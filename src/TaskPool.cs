@@ -65,13 +65,13 @@ namespace GallaVia
 			{
 				lock (QueueLock)
 				{
-					// A faulted or cancelled task counts as completed, so its exception is never
-					// observed before it is replaced.
+					// A faulted or cancelled task counts as completed. A faulted one is kept inside
+					// the task that replaces it, so WaitAll still surfaces its exception.
 					int w = taskList.FindIndex(t => t.IsCompleted);
 
 					if (w >= 0)
 					{
-						taskList[w] = Task.Run(action);
+						taskList[w] = KeepFault(taskList[w], Task.Run(action));
 						return;
 					}
 				}
@@ -101,7 +101,7 @@ namespace GallaVia
 
 					if (w >= 0)
 					{
-						taskList[w] = Task.Run(action, cancellationToken);
+						taskList[w] = KeepFault(taskList[w], Task.Run(action, cancellationToken));
 						return;
 					}
 				}
@@ -129,7 +129,7 @@ namespace GallaVia
 
 					if (w >= 0)
 					{
-						taskList[w] = Task.Run(func);
+						taskList[w] = KeepFault(taskList[w], Task.Run(func));
 						return;
 					}
 				}
@@ -157,7 +157,7 @@ namespace GallaVia
 
 					if (w >= 0)
 					{
-						taskList[w] = Task.Run(func, cancellationToken);
+						taskList[w] = KeepFault(taskList[w], Task.Run(func, cancellationToken));
 						return;
 					}
 				}
@@ -205,6 +205,11 @@ namespace GallaVia
 		/// surfaces here.
 		/// </summary>
 		public Task WaitAll () => Task.WhenAll (TaskList.Where (t => t != null));
+
+		/// <summary>
+		/// The task that takes a faulted task's slot also carries that fault.
+		/// </summary>
+		private static Task KeepFault (Task replaced, Task next) => replaced.IsFaulted ? Task.WhenAll (replaced, next) : next;
 
 		public static async Task RunAll<T> (IEnumerable<T> enumerable, Action<T> action) {
 			if (enumerable == null || action == null)

@@ -31,6 +31,10 @@ namespace GallaVia.Tests
             Assert.True(Password.FromStoredHash(ba).Matches("correct horse"));
             Assert.Equal("next", ba.GetString());
             Assert.True(ba.EndReached);
+
+            string tooLong = new string('a', 256);
+            Assert.Throws<OverflowException>(() => new ByteList().Append(tooLong));
+            Assert.Throws<OverflowException>(() => new ByteArray(300).Append(tooLong));
         }
 
         [Fact]

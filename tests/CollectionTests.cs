@@ -75,6 +75,37 @@ namespace GallaVia.Tests
             Assert.Equal(new[] { 0, 10, 10 }, list.ToArray());
         }
 
+        class Box : IComparable<Box>
+        {
+            public int Value;
+            public int CompareTo(Box other) => Value.CompareTo(other.Value);
+        }
+
+        class Shelf : OrderedList<Box>
+        {
+            public Shelf(params int[] values) : base(values.Select(v => new Box { Value = v })) { }
+            public new void Insert(int index, Box item) => base.Insert(index, item);
+            public new void SortAt(int index) => base.SortAt(index);
+            public int[] Values => this.Select(b => b.Value).ToArray();
+        }
+
+        [Fact]
+        public void OrderedListInsertAndSortKeepAscendingOrder()
+        {
+            var shelf = new Shelf(1, 3, 5);
+            shelf.Insert(1, new Box { Value = 2 });
+            shelf.Insert(4, new Box { Value = 9 });
+            Assert.Equal(new[] { 1, 2, 3, 5, 9 }, shelf.Values);
+            Assert.Throws<ArgumentException>(() => shelf.Insert(0, new Box { Value = 4 }));
+            Assert.Throws<ArgumentException>(() => shelf.Insert(1, new Box { Value = 1 }));
+
+            shelf[4].Value = 0;
+            shelf.SortAt(4);
+            shelf[0].Value = 8;
+            shelf.SortAt(0);
+            Assert.Equal(new[] { 1, 2, 3, 5, 8 }, shelf.Values);
+        }
+
         [Fact]
         public void MinBinaryHeapPopsInAscendingOrder()
         {

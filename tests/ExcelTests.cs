@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GallaVia.Excel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace GallaVia.Tests
@@ -45,6 +46,24 @@ namespace GallaVia.Tests
             Assert.True(loaded[2][2].IsStrikeout && !loaded[2][2].IsBold);
             loaded[2][1].IsBold = false;
             Assert.False(loaded[2][1].IsBold);
+        }
+
+        [Fact]
+        public void TogglingAFontReusesTheWorkbooksFonts()
+        {
+            var workbook = new Workbook();
+            Row row = workbook["S"][0];
+            for (int c = 0; c < 3; c++)
+            {
+                row.Set(c, "x");
+                row[c].IsBold = true;
+            }
+            row[0].IsBold = false;
+            string path = Path.Combine(dir, "fonts");
+            workbook.Save(path).Dispose();
+
+            using var stream = File.OpenRead(path + ".xlsx");
+            Assert.Equal(2, new XSSFWorkbook(stream).NumberOfFonts);
         }
 
         [Fact]

@@ -32,6 +32,10 @@ namespace GallaVia.Tests
             fm.Write(new byte[] { (byte)'c' });
             fm.Dispose();
             Assert.Equal("ab" + Environment.NewLine + "c", File.ReadAllText(path));
+
+            using var verified = new FileManager(path);
+            Assert.True(verified.Write("d", true));
+            Assert.Equal("ab" + Environment.NewLine + "cd", File.ReadAllText(path));
         }
 
         [Fact]

@@ -49,6 +49,7 @@ namespace GallaVia.Tests
             Assert.True(new Bounds(4, 8) / 2 == new Bounds(2, 4));
             Assert.True(b * new Bounds(2, 3) == new Bounds(2, 9));
             Assert.Throws<ArgumentOutOfRangeException>(() => b * -1);
+            Assert.True(~b == new Bounds(-4, -2));
             b++;
             Assert.Equal("(2,4)", b.ToString());
             Assert.True(b == (object)new Bounds(2, 4));

@@ -14,7 +14,9 @@ namespace GallaVia.Tests
     public class NetTests
     {
         /// <summary>
-        /// Fixed private keys: x(379·G) has a zero top byte, so keys 1 and 379 share a short secret.
+        /// Fixed private keys: x(379·G) has a zero top byte, so keys 1 and 379 share a short secret,
+        /// while x(4·G) has its top bit set. Beside key 1 the shared key is the X half of the other's
+        /// public key.
         /// </summary>
         class FixedKeySecurity : NetSecurityBC
         {
@@ -25,6 +27,8 @@ namespace GallaVia.Tests
                 keyPair = new AsymmetricCipherKeyPair(publicKeyParams, d);
                 publicKey = publicKeyParams.Q.GetEncoded();
             }
+
+            public byte[] Key => sharedSecretBytes;
         }
 
         static Task<bool> WaitFor(Func<bool> condition) => TempFolder.WaitFor(condition);
@@ -74,7 +78,8 @@ namespace GallaVia.Tests
             var pairs = new (NetSecurityBC, NetSecurityBC)[]
             {
                 (new NetSecurityBC(), new NetSecurityBC()),
-                (new FixedKeySecurity(1), new FixedKeySecurity(379))
+                (new FixedKeySecurity(1), new FixedKeySecurity(379)),
+                (new FixedKeySecurity(1), new FixedKeySecurity(4))
             };
             foreach (var (a, b) in pairs)
             {
@@ -82,6 +87,8 @@ namespace GallaVia.Tests
                 b.Initialize(a.GetPublicKeyCopy());
                 Assert.Equal(new byte[] { 5, 6 }, a.Decrypt(b.Encrypt(new byte[] { 5, 6 })));
                 Assert.Equal(new byte[] { 7 }, b.Decrypt(a.Encrypt(new ByteList().Append((byte)7))));
+                if (a is FixedKeySecurity one)
+                    Assert.Equal(b.GetPublicKeyCopy().Skip(1).Take(32), one.Key);
             }
         }
 
@@ -117,6 +124,15 @@ namespace GallaVia.Tests
 
             Assert.Throws<ArgumentException>(() => client.Send(new ByteList(), CM.RESERVED_SECTION));
             Assert.Throws<ArgumentException>(() => client.SendWithRetry(new ByteList(), CM.RESERVED_SECTION, 1));
+
+            // A key exchange with a key that is no point must leave the working session in place.
+            var session = server.NetSecurities[77];
+            using var stranger = new InternetManager(47123);
+            byte[] header = new ByteList().Append(CM.Protocol).Append(CM.RESERVED_SECTION).Append(0).Append(77ul).ToArray();
+            stranger.SendMessage("127.0.0.1", 47121, ByteConverter.Merge(header, new byte[65]));
+            stranger.SendMessage("127.0.0.1", 47121, header);
+            Assert.True(await WaitFor(() => stranger.HasMessages));
+            Assert.Same(session, server.NetSecurities[77]);
         }
 
         [Fact]
@@ -125,6 +141,7 @@ namespace GallaVia.Tests
             using var client = new CCM("127.0.0.1", 47131, 47132, 78) { AttemptInterval = TimeSpan.FromMilliseconds(50) };
             await Task.Delay(2000);
             Assert.False(client.IsConnected);
+            Assert.Throws<InvalidOperationException>(() => client.Send(new ByteList().Append(1), 1));
 
             using var server = Doubler(47131);
             client.RetryConnectingToServer();

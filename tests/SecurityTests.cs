@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using GallaVia.Security;
+using Org.BouncyCastle.Crypto;
 using Xunit;
 
 namespace GallaVia.Tests
@@ -19,6 +20,8 @@ namespace GallaVia.Tests
             Assert.Equal(16 + 32, first.Length);
             Assert.Equal(data, aes.Decrypt(first, Key));
             Assert.NotEqual(first, aes.Encrypt(data, Key));
+            first[31] ^= 16;
+            Assert.Throws<InvalidCipherTextException>(() => aes.Decrypt(first, Key));
 
             var list = new ByteList().Append(7).Append("list");
             Assert.Equal(list.ToArray(), aes.Decrypt(aes.Encrypt(list, Key), Key));

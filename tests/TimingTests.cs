@@ -95,6 +95,11 @@ namespace GallaVia.Tests
             var pool = new TaskPool(2);
             await pool.EnqueueTaskAsync((Action)(() => throw new InvalidOperationException()));
             await Assert.ThrowsAsync<InvalidOperationException>(() => pool.WaitAll());
+            await Assert.ThrowsAsync<InvalidOperationException>(() => TaskPool.RunAll(Enumerable.Range(0, 8), i =>
+            {
+                if (i == 0) throw new InvalidOperationException();
+                Thread.Sleep(20);
+            }));
         }
 
         [Fact]

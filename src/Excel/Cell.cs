@@ -50,11 +50,12 @@ namespace GallaVia.Excel
 			)
 		{
 			// Unspecified properties are taken from the current font so only the requested one
-			// changes; null when the cell has no font yet.
+			// changes; null when the cell has no font yet. The workbook takes the height in twips,
+			// twenty to a point.
 			return GetIFont == null ? null : GetIWorkbook.FindFont(
 				bold ?? GetIFont.IsBold,
 				color ?? GetIFont.Color,
-				fontHeight ?? GetIFont.FontHeightInPoints.RoundToShort(),
+				(short)((fontHeight ?? GetIFont.FontHeightInPoints.RoundToShort()) * 20),
 				name ?? GetIFont.FontName,
 				italic ?? GetIFont.IsItalic,
 				strikeout ?? GetIFont.IsStrikeout,
@@ -177,7 +178,7 @@ namespace GallaVia.Excel
 					break;
 				default:
 					throw new InvalidCastException(string.Format("Cannot convert from {0} to {1}.",
-						GetICell.CellType, value.GetType()));
+						GetICell.CellType, typeof(string)));
 			}
 		}
 

@@ -671,9 +671,9 @@ namespace GallaVia.Files {
             lock (writeBuffer) {
                 writeBuffer.Add(data);
             }
-            // Without AutoFlush this returns true without touching the disk, and verify is ignored
-            // until a later Flush(true). With AutoFlush it returns Flush's result.
-            return !AutoFlush || Flush(verify);
+            // Without AutoFlush or verify this returns true without touching the disk. With either
+            // it flushes at once and returns Flush's result.
+            return !(AutoFlush || verify) || Flush(verify);
         }
         /// <summary><para>Write that enumerable of byte to the the file<para/>
         /// Buffers data for later <see cref="Flush(bool)"/> unless you set verify to true.<para/>
@@ -698,9 +698,9 @@ namespace GallaVia.Files {
             lock (writeBuffer) {
                 writeBuffer.AddRange(data);
             }
-            // The same rule applies: verify takes effect only when AutoFlush is on; otherwise it
-            // waits for an explicit flush.
-            return !AutoFlush || Flush(verify);
+            // The same rule applies: AutoFlush or verify flushes at once; otherwise the data waits
+            // for a flush.
+            return !(AutoFlush || verify) || Flush(verify);
         }
         /// <summary><para>Write that ByteList to the the file<para/>
         /// Buffers data for later <see cref="Flush(bool)"/> unless you set verify to true.<para/>
@@ -725,8 +725,8 @@ namespace GallaVia.Files {
             lock (writeBuffer) {
                 writeBuffer.AddRange(data.ToArray());
             }
-            // The same AutoFlush rule as the other overloads applies.
-            return !AutoFlush || Flush(verify);
+            // The same flush rule as the other overloads applies.
+            return !(AutoFlush || verify) || Flush(verify);
         }
         /// <summary><para>Write that <see cref="IByteConvertable"/> to the the file<para/>
         /// Buffers data for later <see cref="Flush(bool)"/> unless you set verify to true.<para/>
@@ -751,8 +751,8 @@ namespace GallaVia.Files {
             lock (writeBuffer) {
                 writeBuffer.AddRange(convertable.GetBytes());
             }
-            // The same AutoFlush rule as the other overloads applies.
-            return !AutoFlush || Flush(verify);
+            // The same flush rule as the other overloads applies.
+            return !(AutoFlush || verify) || Flush(verify);
         }
         /// <summary>Writes the current write buffer to disk and clears the buffer. This internally uses
         /// <see cref="GetWriteStream(FileMode, FileAccess, FileShare)"/><para/>

@@ -124,16 +124,15 @@ namespace GallaVia.Lists
 		{
 			if (index < 0 || index > list.Count) throw new ArgumentOutOfRangeException();
 
-			if ((index - 1 >= 0 && item.CompareTo(list[index - 1]) > 0) ||
-				(index + 1 < list.Count && item.CompareTo(list[index + 1]) < 0))
+			if ((index - 1 >= 0 && item.CompareTo(list[index - 1]) < 0) ||
+				(index < list.Count && item.CompareTo(list[index]) > 0))
 			{
 				throw new ArgumentException("Item does not fit into index provided");
 			}
 
 			if (!AllowDuplicates && (
-				item.CompareTo(list[index]) == 0 ||
-				item.CompareTo(list[index + 1]) == 0 ||
-				item.CompareTo(list[index - 1]) == 0)
+				(index < list.Count && item.CompareTo(list[index]) == 0) ||
+				(index - 1 >= 0 && item.CompareTo(list[index - 1]) == 0))
 				)
 			{
 				throw new ArgumentException("Duplicates are not currently allowed");
@@ -170,14 +169,14 @@ namespace GallaVia.Lists
 
 		protected virtual void SortAt(int index)
 		{
-			if (list[index].CompareTo(list[index - 1]) > 0) SortUpAt(index);
-			else if (list[index].CompareTo(list[index + 1]) < 0) SortDownAt(index);
+			if (index > 0 && list[index].CompareTo(list[index - 1]) < 0) SortUpAt(index);
+			else if (index + 1 < Count && list[index].CompareTo(list[index + 1]) > 0) SortDownAt(index);
 		}
 
 		protected virtual void SortUpAt(int index)
 		{
 			if (index < 0 || !(index < Count)) return;
-			while (index > 0 && list[index].CompareTo(list[index - 1]) > 0)
+			while (index > 0 && list[index].CompareTo(list[index - 1]) < 0)
 			{
 				Swap(index, index - 1);
 				index--;
@@ -187,7 +186,7 @@ namespace GallaVia.Lists
 		protected virtual void SortDownAt(int index)
 		{
 			if (index < 0 || !(index < Count)) return;
-			while (index < Count - 1 && list[index].CompareTo(list[index + 1]) < 0)
+			while (index < Count - 1 && list[index].CompareTo(list[index + 1]) > 0)
 			{
 				Swap(index, index + 1);
 				index++;

@@ -75,16 +75,16 @@ namespace GallaVia.Net
         public bool TryGetNextMessage(byte section, out ByteArray byteArray) => (byteArray = GetNextMessage(section)) != null;
         public ByteArray GetNextMessage(byte section)
         {
-            return
-                messages.TryGetValue(section, out var queue) && queue.Count > 0 ?
-                messages[section].Dequeue() :
-                null;
+            lock (messages)
+                return
+                    messages.TryGetValue(section, out var queue) && queue.Count > 0 ?
+                    messages[section].Dequeue() :
+                    null;
         }
         public IEnumerable<ByteArray> GetNextMessages(byte section)
         {
-            if (messages.TryGetValue(section, out Queue<ByteArray> queue))
-                while (queue.Count > 0)
-                    yield return queue.Dequeue();
+            while (TryGetNextMessage(section, out var message))
+                yield return message;
         }
 
         public void Send(ByteList bl, byte section)
@@ -102,9 +102,9 @@ namespace GallaVia.Net
         {
             try
             {
-                LastReceiveTime = DateTime.Now;
-
                 if (userID != this.userID || !remoteIP.Address.Equals(hostIP.Address)) return;
+
+                LastReceiveTime = DateTime.Now;
 
                 UpdateSendTimes(identifier);
 
@@ -117,9 +117,9 @@ namespace GallaVia.Net
         {
             try
             {
-                LastReceiveTime = DateTime.Now;
-
                 if (userID != this.userID || !remoteIP.Address.Equals(hostIP.Address)) return;
+
+                LastReceiveTime = DateTime.Now;
 
                 UpdateSendTimes(identifier);
 

@@ -52,8 +52,9 @@ namespace GallaVia.Net
         {
             return
                 data == null ? null :
-                section == RESERVED_SECTION || netSecurity == null || !netSecurity.Initialized ? data.ToArray() :
-                netSecurity.Encrypt(data);
+                section == RESERVED_SECTION || netSecurity == null ? data.ToArray() :
+                netSecurity.Initialized ? netSecurity.Encrypt(data) :
+                throw new InvalidOperationException("The key exchange has not completed");
         }
         protected static byte[] GetFinalData(ByteList data, byte section, int identifier, ulong userID, NetSecurity netSecurity)
         {
@@ -80,7 +81,7 @@ namespace GallaVia.Net
 
         protected virtual byte? GetSection(ByteList bl)
         {
-            int index2 = Protocol.Length + IDENTIFIER_LENGTH;
+            int index2 = Protocol.Length;
             return index2 < bl?.Count ? bl[index2] : new byte?();
         }
 

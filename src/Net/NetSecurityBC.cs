@@ -7,6 +7,7 @@ using Org.BouncyCastle.Crypto.Agreement;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities;
 using GallaVia.Security;
 
 namespace GallaVia.Net
@@ -51,7 +52,7 @@ namespace GallaVia.Net
             agreement = new ECDHBasicAgreement();
             agreement.Init(keyPair.Private);
             sharedSecret = agreement.CalculateAgreement(otherPublicKeyParams);
-            sharedSecretBytes = sharedSecret.ToByteArray();
+            sharedSecretBytes = BigIntegers.AsUnsignedByteArray(curve.N.BitLength / 8, sharedSecret);
             if (sharedSecretBytes.Length != curve.N.BitLength / 8)
                 Array.Resize(ref sharedSecretBytes, curve.N.BitLength / 8);
 

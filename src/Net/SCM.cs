@@ -21,8 +21,8 @@ namespace GallaVia.Net
                 NetSecurity ns = new NetSecurityBC();
                 var publicKeyLength = ns.GetPublicKeyCopy().Length;
                 var otherPublicKey = data.GetByteArray(publicKeyLength);
-                NetSecurities[userID] = ns;
                 ns.Initialize(otherPublicKey);
+                NetSecurities[userID] = ns;
                 Send(remoteIP, new ByteList(ns.GetPublicKeyCopy()), CM.RESERVED_SECTION, identifier, userID, null);
             }
         }

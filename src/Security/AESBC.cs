@@ -156,8 +156,11 @@ namespace GallaVia.Security {
         /// <param name="decrypted">The decrypted data to remove the padding from</param>
         protected virtual byte[] RemovePadding(byte[] decrypted) {
             // The last byte is taken as the pad count written by AddPadding, and that many bytes
-            // are dropped from the end.
-            byte padSize = decrypted[decrypted.Length - 1];
+            // are dropped from the end. A count or pad byte that AddPadding cannot have written,
+            // as a wrong key or changed data gives, throws InvalidCipherTextException.
+            byte padSize = decrypted.Length > 0 ? decrypted[decrypted.Length - 1] : (byte)0;
+            if (padSize == 0 || padSize > blockSize || decrypted.Skip(decrypted.Length - padSize).Any(b => b != padSize))
+                throw new InvalidCipherTextException("Pad block corrupted");
             byte[] rawDecrypted = new byte[decrypted.Length - padSize];
             Array.Copy(decrypted, rawDecrypted, rawDecrypted.Length);
             return rawDecrypted;
