@@ -87,7 +87,7 @@ namespace GallaVia.Excel
 			{
 				if (++index < workbook.NumberOfSheets)
 				{
-					Current = (T)(Sheet)workbook.GetSheetAt(index);
+					Current = (T)workbook.GetSheetAt(index);
 					return true;
 				}
 				else return false;

@@ -647,7 +647,7 @@ namespace GallaVia.Files {
         /// <exception cref="UnauthorizedAccessException">The caller does not have the required permission.</exception>
         /// <exception cref="IOException">I/O Error.</exception>
         /// <exception cref="ArgumentOutOfRangeException">The specified Position lies beyond the file length.</exception>
-        public virtual bool Write(string text, bool verify = false) => Write((IEnumerable<byte>)ByteConverter.GetBytes(text), verify);
+        public virtual bool Write(string text, bool verify = false) => Write(ByteConverter.GetBytes(text), verify);
         /// <summary><para>Write that one byte to the the file<para/>
         /// Buffers data for later <see cref="Flush(bool)"/> unless you set verify to true.<para/>
         /// Updates: no variables</para></summary>

@@ -130,7 +130,7 @@ namespace GallaVia.Net
                     if (!messages.TryGetValue(section, out var queue))
                         messages[section] = queue = new Queue<ByteArray>();
 
-                    ByteArray msg = (ByteArray)netSecurity.Decrypt(data.GetBytes(data.Length - data.Index));
+                    ByteArray msg = netSecurity.Decrypt(data.GetBytes(data.Length - data.Index));
                     queue.Enqueue(msg);
                 }
             }

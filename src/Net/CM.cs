@@ -25,7 +25,7 @@ namespace GallaVia.Net
 
         protected virtual void InternetManager_OnMessageReceived(InternetMessage msg)
         {
-            ByteArray ba = (ByteArray)msg.data;
+            ByteArray ba = msg.data;
             if (FollowsProtocol(ba))
             {
                 byte section = ba.GetByte();

@@ -30,7 +30,7 @@ namespace GallaVia.Net
         {
             if (!NetSecurities.TryGetValue(userID, out var ns) || !Listeners.TryGetValue(section, out var receiveAction)) return;
             
-            ByteArray decryptedData = (ByteArray)ns.Decrypt(data.GetBytes(data.Length - data.Index));
+            ByteArray decryptedData = ns.Decrypt(data.GetBytes(data.Length - data.Index));
             var returnData = receiveAction?.Invoke(userID, decryptedData);
             
             if (returnData == null) return; //If returnValue is not null it sends a response
