@@ -22,10 +22,8 @@ namespace GallaVia
 
 			// The comparison is ordinal and character by character; for example, "abc" and "abd"
 			// give 1.
-			int count = s.ToCharArray().Zip(t.ToCharArray(), (c1, c2) => new { c1, c2 })
+			return s.ToCharArray().Zip(t.ToCharArray(), (c1, c2) => new { c1, c2 })
 				.Count(m => m.c1 != m.c2);
-
-			return count;
 		}
 
 		/// <summary>

@@ -156,8 +156,7 @@ namespace GallaVia.Excel
 			switch (GetICell.CellType)
 			{
 				case CellType.Numeric:
-					var valueN = GetICell.NumericCellValue;
-					value = valueN.ToString();
+					value = GetICell.NumericCellValue.ToString();
 					break;
 				case CellType.String:
 					value = GetICell.StringCellValue;
@@ -169,12 +168,10 @@ namespace GallaVia.Excel
 					value = "";
 					break;
 				case CellType.Boolean:
-					var valueB = GetICell.BooleanCellValue;
-					value = valueB.ToString();
+					value = GetICell.BooleanCellValue.ToString();
 					break;
 				case CellType.Error:
-					var valueE = GetICell.ErrorCellValue;
-					value = valueE.ToString();
+					value = GetICell.ErrorCellValue.ToString();
 					break;
 				default:
 					throw new InvalidCastException(string.Format("Cannot convert from {0} to {1}.",

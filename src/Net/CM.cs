@@ -81,8 +81,7 @@ namespace GallaVia.Net
 
         protected virtual byte? GetSection(ByteList bl)
         {
-            int index2 = Protocol.Length;
-            return index2 < bl?.Count ? bl[index2] : new byte?();
+            return Protocol.Length < bl?.Count ? bl[Protocol.Length] : null;
         }
 
         public virtual void Dispose()

@@ -23,7 +23,6 @@ namespace GallaVia.Security {
         public static byte[] Encrypt(byte[] data, byte[] password) {
             var saltStringBytes = GenerateRandomEntropy();
             var ivStringBytes = GenerateRandomEntropy();
-            var plainTextBytes = data;
             // PBKDF2 with a fresh salt on every call gives a different key each time, so the salt
             // has to travel with the ciphertext.
             using (var passwordBytes = new Rfc2898DeriveBytes(password, saltStringBytes, DerivationIterations)) {
@@ -35,7 +34,7 @@ namespace GallaVia.Security {
                     using (ICryptoTransform encryptor = symmetricKey.CreateEncryptor(keyBytes, ivStringBytes))
                     using (MemoryStream memoryStream = new MemoryStream()) {
                         using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write)) {
-                            cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
+                            cryptoStream.Write(data, 0, data.Length);
                             // FlushFinalBlock writes the final padded block into the memory stream
                             // before the stream's contents are read.
                             cryptoStream.FlushFinalBlock();
@@ -54,13 +53,12 @@ namespace GallaVia.Security {
         }
         public static string Decrypt(string cipherText, string passPhrase) => ByteConverter.GetString(Decrypt(Convert.FromBase64String(cipherText), ByteConverter.GetBytes(passPhrase)));
         public static byte[] Decrypt(byte[] data, byte[] password) {
-            var cipherTextBytesWithSaltAndIv = data;
             // The split offsets are 0, 32 and 64, mirroring the concatenation order in Encrypt.
-            var saltStringBytes = cipherTextBytesWithSaltAndIv.Take(Keysize / 8).ToArray();
-            var ivStringBytes = cipherTextBytesWithSaltAndIv.Skip(Keysize / 8).Take(Keysize / 8).ToArray();
+            var saltStringBytes = data.Take(Keysize / 8).ToArray();
+            var ivStringBytes = data.Skip(Keysize / 8).Take(Keysize / 8).ToArray();
             // Inputs shorter than 64 bytes leave an empty ciphertext here, and the Read call below
             // then fails on the padding.
-            var cipherTextBytes = cipherTextBytesWithSaltAndIv.Skip((Keysize / 8) * 2).Take(cipherTextBytesWithSaltAndIv.Length - ((Keysize / 8) * 2)).ToArray();
+            var cipherTextBytes = data.Skip((Keysize / 8) * 2).Take(data.Length - ((Keysize / 8) * 2)).ToArray();
             using (var passwordBytes = new Rfc2898DeriveBytes(password, saltStringBytes, DerivationIterations)) {
                 var keyBytes = passwordBytes.GetBytes(Keysize / 8);
                 using (var symmetricKey = new RijndaelManaged()) {
