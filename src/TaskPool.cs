@@ -67,11 +67,11 @@ namespace GallaVia
 				{
 					// A faulted or cancelled task counts as completed. A faulted one is kept inside
 					// the task that replaces it, so WaitAll still surfaces its exception.
-					int w = taskList.FindIndex(t => t.IsCompleted);
+					int index = taskList.FindIndex(t => t.IsCompleted);
 
-					if (w >= 0)
+					if (index >= 0)
 					{
-						taskList[w] = KeepFault(taskList[w], Task.Run(action));
+						taskList[index] = KeepFault(taskList[index], Task.Run(action));
 						return;
 					}
 				}
@@ -97,11 +97,11 @@ namespace GallaVia
 			{
 				lock (QueueLock)
 				{
-					int w = taskList.FindIndex(t => t.IsCompleted);
+					int index = taskList.FindIndex(t => t.IsCompleted);
 
-					if (w >= 0)
+					if (index >= 0)
 					{
-						taskList[w] = KeepFault(taskList[w], Task.Run(action, cancellationToken));
+						taskList[index] = KeepFault(taskList[index], Task.Run(action, cancellationToken));
 						return;
 					}
 				}
@@ -125,11 +125,11 @@ namespace GallaVia
 			{
 				lock (QueueLock)
 				{
-					int w = taskList.FindIndex(t => t.IsCompleted);
+					int index = taskList.FindIndex(t => t.IsCompleted);
 
-					if (w >= 0)
+					if (index >= 0)
 					{
-						taskList[w] = KeepFault(taskList[w], Task.Run(func));
+						taskList[index] = KeepFault(taskList[index], Task.Run(func));
 						return;
 					}
 				}
@@ -153,11 +153,11 @@ namespace GallaVia
 			{
 				lock (QueueLock)
 				{
-					int w = taskList.FindIndex(t => t.IsCompleted);
+					int index = taskList.FindIndex(t => t.IsCompleted);
 
-					if (w >= 0)
+					if (index >= 0)
 					{
-						taskList[w] = KeepFault(taskList[w], Task.Run(func, cancellationToken));
+						taskList[index] = KeepFault(taskList[index], Task.Run(func, cancellationToken));
 						return;
 					}
 				}

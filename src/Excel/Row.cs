@@ -192,9 +192,9 @@ namespace GallaVia.Excel
 		{
 			ICellStyle style = cell.GetICellStyle ?? throw new ArgumentNullException(nameof(cell), "Provided cell has null style");
 			// Cells not yet created keep the default style; only existing cells are restyled.
-			foreach (Cell cell1 in this)
+			foreach (Cell rowCell in this)
 			{
-				if (cell1.GetICell != null) cell1.GetICell.CellStyle = style;
+				if (rowCell.GetICell != null) rowCell.GetICell.CellStyle = style;
 			}
 		}
 	}

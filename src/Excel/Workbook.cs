@@ -76,8 +76,8 @@ namespace GallaVia.Excel
 			private Workbook workbook;
 			private int index = -1;
 
-			private T ob = null;
-			public T Current { get => ob; private set => ob = value; }
+			private T current = null;
+			public T Current { get => current; private set => current = value; }
 
 			public SheetEnumerator(Workbook workbook) => this.workbook = workbook ?? throw new ArgumentNullException(nameof(workbook));
 

@@ -182,8 +182,8 @@ namespace GallaVia.Files {
                 if (readBuffer.Capacity > 0 && !EndOfFileReached && (readBuffer.Count == 0 || (readBuffer.Count / (float)readBuffer.Capacity) < ReadBufferThreshold)) {
                     // The request size is the free room in the buffer, so the buffer never grows
                     // past its capacity.
-                    int c = readBuffer.Capacity - readBuffer.Count;
-                    byte[] readData = new byte[c];
+                    int freeSpace = readBuffer.Capacity - readBuffer.Count;
+                    byte[] readData = new byte[freeSpace];
 
                     // The stream is opened with read access and FileShare.Read, so this fails
                     // while another handle holds the file with FileShare.None.
@@ -191,7 +191,7 @@ namespace GallaVia.Files {
                         // The position is set on every fresh stream because a new stream starts at
                         // offset 0; the refill goes on after the bytes already buffered.
                         fs.Position = Position + readBuffer.Count;
-                        int bytesRead = fs.Read(readData, 0, c);
+                        int bytesRead = fs.Read(readData, 0, freeSpace);
 
                         // A short read only means the file ended inside the requested range;
                         // EndOfFileReached is left to the read that comes up short itself.
@@ -209,13 +209,13 @@ namespace GallaVia.Files {
                 // capacity of 0 the fraction is 0/0 = NaN, the comparison is false, and nothing is
                 // read.
                 if ((readBuffer.Count / (float)readBuffer.Capacity) < ReadBufferThreshold && !EndOfFileReached) {
-                    int c = readBuffer.Capacity - readBuffer.Count;
-                    byte[] readData = new byte[c];
+                    int freeSpace = readBuffer.Capacity - readBuffer.Count;
+                    byte[] readData = new byte[freeSpace];
 
                     // The caller's stream may be anywhere, so it is moved to the end of what is
                     // buffered before the read.
                     fs.Position = Position + readBuffer.Count;
-                    int bytesRead = fs.Read(readData, 0, c);
+                    int bytesRead = fs.Read(readData, 0, freeSpace);
 
                     // The same end rule as the other overload applies: only the bytes read are
                     // buffered.
