@@ -53,8 +53,6 @@ namespace GallaVia.Net
             agreement.Init(keyPair.Private);
             sharedSecret = agreement.CalculateAgreement(otherPublicKeyParams);
             sharedSecretBytes = BigIntegers.AsUnsignedByteArray(curve.N.BitLength / 8, sharedSecret);
-            if (sharedSecretBytes.Length != curve.N.BitLength / 8)
-                Array.Resize(ref sharedSecretBytes, curve.N.BitLength / 8);
 
             aesbc = new AESBC();
         }
